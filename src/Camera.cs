@@ -16,6 +16,7 @@ namespace Tanker
         public Camera(Viewport viewport, Vector2 startPos)
         {
             origin = new Vector2(viewport.Width / 2, viewport.Height / 2);
+            pos = startPos;
             scale = 1.0f;
         }
 

@@ -155,6 +155,37 @@ namespace Tanker.Tests
         }
 
         [Fact]
+        public void ButtonsFireFromTheTankOnTheCameraAndShotsOffTheScreenAreRemoved()
+        {
+            using (var game = Play())
+            {
+                var player = Get<Player>(game, "player");
+                var shots = Get<List<Projectile>>(game, "projectiles");
+                Assert.Equal(new Vector2(1000, 1000), Get<Camera>(game, "camera").pos);
+                Thread.Sleep(500);
+                game.RunOneFrame();
+                Thread.Sleep(500);   // the game's clock passes the main gun's 0.7 s
+
+                Mouse(900, 200, "mousedown 1");
+                game.RunOneFrame();
+                Mouse(900, 200, "mouseup 1");
+                var shell = Assert.Single(shots);
+                Assert.Equal((8f, 25), (shell.speed, shell.damage));
+                Assert.Equal(Get<Vector2>(game, "mPos"), shell.destinationPos);
+
+                Mouse(900, 200, "mousedown 3");
+                game.RunOneFrame();
+                Mouse(900, 200, "mouseup 3");
+                var bullet = shots.Last();
+                Assert.Equal((15f, 5), (bullet.speed, bullet.damage));
+
+                game.AddProjectile(shell.texture, player.pos + new Vector2(700, 0), player.pos + new Vector2(800, 0), 1);
+                game.RunOneFrame();
+                Assert.Equal(new[] { shell, bullet }, shots);
+            }
+        }
+
+        [Fact]
         public void EnemiesSpawnOnTheScreensEdgeChaseTheTankAndTakeTheScoresColour()
         {
             using (var game = Play())
