@@ -12,14 +12,14 @@ namespace Tanker
 
         public float movementX(KeyboardState kbState, GamePadState padState)
         {
-            if (kbState.IsKeyDown(Keys.A) || padState.IsConnected)
+            if (kbState.IsKeyDown(Keys.A) || padState.ThumbSticks.Left.X < 0)
             {
                 if (padState.ThumbSticks.Left.X < 0)
                     return padState.ThumbSticks.Left.X;
                 else
                     return -1;
             }
-            else if (kbState.IsKeyDown(Keys.D) || padState.IsConnected)
+            else if (kbState.IsKeyDown(Keys.D) || padState.ThumbSticks.Left.X > 0)
             {
                 if (padState.ThumbSticks.Left.X > 0)
                     return padState.ThumbSticks.Left.X;
@@ -31,17 +31,17 @@ namespace Tanker
 
         public float movementY(KeyboardState kbState, GamePadState padState)
         {
-            if (kbState.IsKeyDown(Keys.W) || padState.IsConnected)
+            if (kbState.IsKeyDown(Keys.W) || padState.ThumbSticks.Left.Y > 0)
             {
-                if (padState.ThumbSticks.Left.Y < 0)
-                    return padState.ThumbSticks.Left.Y;
+                if (padState.ThumbSticks.Left.Y > 0)
+                    return -padState.ThumbSticks.Left.Y;
                 else
                     return -1;
             }
-            else if (kbState.IsKeyDown(Keys.S) || padState.IsConnected)
+            else if (kbState.IsKeyDown(Keys.S) || padState.ThumbSticks.Left.Y < 0)
             {
-                if (padState.ThumbSticks.Left.Y > 0)
-                    return padState.ThumbSticks.Left.Y;
+                if (padState.ThumbSticks.Left.Y < 0)
+                    return -padState.ThumbSticks.Left.Y;
                 else
                     return 1;
             }

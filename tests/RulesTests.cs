@@ -23,6 +23,22 @@ namespace Tanker.Tests
         }
 
         [Fact]
+        public void PadStickDrivesTheWayItPointsByItsAmountAndStandsStillCentred()
+        {
+            var input = new Input();
+            var noKey = new KeyboardState();
+            GamePadState Stick(float x, float y) => new GamePadState(new Vector2(x, y), Vector2.Zero, 0, 0, new Buttons[0]);
+            Assert.True(Stick(0, 0).IsConnected);
+            Assert.Equal(0, input.movementX(noKey, Stick(0, 0)));
+            Assert.Equal(0, input.movementY(noKey, Stick(0, 0)));
+            Assert.Equal(-0.5f, input.movementX(noKey, Stick(-0.5f, 0)));
+            Assert.Equal(0.5f, input.movementX(noKey, Stick(0.5f, 0)));
+            Assert.Equal(-0.5f, input.movementY(noKey, Stick(0, 0.5f)));
+            Assert.Equal(0.5f, input.movementY(noKey, Stick(0, -0.5f)));
+            Assert.Equal(1, input.movementX(new KeyboardState(Keys.D), Stick(0, 0)));
+        }
+
+        [Fact]
         public void ProjectileTypesHaveTheirSpeedAndDamageAndFlyToTheTarget()
         {
             var shell = new Projectile();
