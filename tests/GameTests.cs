@@ -48,6 +48,18 @@ namespace Tanker.Tests
             return game;
         }
 
+        // Sends one enemy from AddEnemy's spawn onto the tank, as the game's frames do, until it rams.
+        static void Ram(TankerGame game, Player player)
+        {
+            int health = player.health;
+            game.AddEnemy(Vector2.Zero, Get<Texture2D>(game, "enemyTexture"));
+            for (int i = 0; i < 1000 && player.health == health; i++)
+            {
+                game.UpdateEnemies(player.pos);
+                game.CheckCollision();
+            }
+        }
+
         [Fact]
         public void TitleLoadsContentAndBuildsMapFromImage()
         {
@@ -241,12 +253,7 @@ namespace Tanker.Tests
                 var shots = Get<List<Projectile>>(game, "projectiles");
                 var player = Get<Player>(game, "player");
                 var texture = Get<Texture2D>(game, "enemyTexture");
-                game.AddEnemy(Vector2.Zero, texture);
-                for (int i = 0; i < 1000 && player.health == 100; i++)
-                {
-                    game.UpdateEnemies(player.pos);
-                    game.CheckCollision();
-                }
+                Ram(game, player);
                 Assert.Equal(90, player.health);
                 game.UpdateEnemies(player.pos);
                 Assert.Empty(enemies);
@@ -268,16 +275,8 @@ namespace Tanker.Tests
             using (var game = Play())
             {
                 var player = Get<Player>(game, "player");
-                var texture = Get<Texture2D>(game, "enemyTexture");
                 for (int rams = 0; rams < 10 && player.health > 0; rams++)
-                {
-                    game.AddEnemy(Vector2.Zero, texture);
-                    for (int i = 0; i < 1000; i++)
-                    {
-                        game.UpdateEnemies(player.pos);
-                        game.CheckCollision();
-                    }
-                }
+                    Ram(game, player);
                 bool exiting = false;
                 game.Exiting += (sender, args) => exiting = true;
                 game.RunOneFrame();
