@@ -27,7 +27,7 @@ namespace Tanker
             get { return tankBase.Height; }
         }
         public float angle;
-        public float angle2;
+        public float baseAngle;
 
         public void Initialize(Vector2 pos, Texture2D tankBase, Texture2D tankTurret)
         {
@@ -51,28 +51,28 @@ namespace Tanker
             angle = (float)Math.Atan2(direction.Y, direction.X);
 
             if (oldPos.X < pos.X)
-                angle2 = MathHelper.PiOver2;
+                baseAngle = MathHelper.PiOver2;
             if (oldPos.X > pos.X)
-                angle2 = MathHelper.PiOver2 + MathHelper.Pi;
+                baseAngle = MathHelper.PiOver2 + MathHelper.Pi;
             if (oldPos.Y < pos.Y)
-                angle2 = MathHelper.Pi;
+                baseAngle = MathHelper.Pi;
             if (oldPos.Y > pos.Y)
-                angle2 = MathHelper.TwoPi;
+                baseAngle = MathHelper.TwoPi;
             if (oldPos.X < pos.X && oldPos.Y < pos.Y)
-                angle2 = MathHelper.Pi - MathHelper.PiOver4;
+                baseAngle = MathHelper.Pi - MathHelper.PiOver4;
             if (oldPos.X > pos.X && oldPos.Y < pos.Y)
-                angle2 = 1.25f * MathHelper.Pi;
+                baseAngle = 1.25f * MathHelper.Pi;
             if (oldPos.X < pos.X && oldPos.Y > pos.Y)
-                angle2 = 2.25f * MathHelper.Pi;
+                baseAngle = 2.25f * MathHelper.Pi;
             if (oldPos.X > pos.X && oldPos.Y > pos.Y)
-                angle2 = MathHelper.TwoPi - MathHelper.PiOver4;
+                baseAngle = MathHelper.TwoPi - MathHelper.PiOver4;
 
             oldPos = pos;                  
         }
 
         public void Draw(SpriteBatch spriteBatch)
         {            
-            spriteBatch.Draw(tankBase, pos, null, Color.White, (float)angle2, origin, .5f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(tankBase, pos, null, Color.White, baseAngle, origin, .5f, SpriteEffects.None, 0f);
             spriteBatch.Draw(tankTurret, pos, null, Color.White, angle + MathHelper.PiOver2, new Vector2(origin.X, origin.Y + 23), .5f, SpriteEffects.None, 0f);
         }
     }

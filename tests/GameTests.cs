@@ -153,7 +153,7 @@ namespace Tanker.Tests
                 Assert.True(player.pos.X > 1000 && player.pos.X % player.speed == 0);
                 Assert.Equal(1000, player.pos.Y);
                 Assert.Equal(player.pos, Get<Camera>(game, "camera").pos);
-                Assert.Equal(MathHelper.PiOver2, player.angle2);
+                Assert.Equal(MathHelper.PiOver2, player.baseAngle);
                 Vector2 toCrosshair = Get<Vector2>(game, "mPos") - player.pos;
                 Assert.Equal((float)Math.Atan2(toCrosshair.Y, toCrosshair.X), player.angle, 3);
 

@@ -79,19 +79,19 @@ namespace Tanker.Tests
             var player = new Player { pos = new Vector2(100, 100), oldPos = new Vector2(100, 100) };
             player.Update(new GameTime(), new Vector2(100, 200));
             Assert.Equal(MathHelper.PiOver2, player.angle, 5);
-            Assert.Equal(0, player.angle2);
+            Assert.Equal(0, player.baseAngle);
 
             player.pos.X -= 2;
             player.Update(new GameTime(), Vector2.Zero);
-            Assert.Equal(MathHelper.PiOver2 + MathHelper.Pi, player.angle2);
+            Assert.Equal(MathHelper.PiOver2 + MathHelper.Pi, player.baseAngle);
             Assert.Equal((float)Math.Atan2(-100, -98), player.angle, 5);
 
             player.pos += new Vector2(2, 2);
             player.Update(new GameTime(), Vector2.Zero);
-            Assert.Equal(MathHelper.Pi - MathHelper.PiOver4, player.angle2);
+            Assert.Equal(MathHelper.Pi - MathHelper.PiOver4, player.baseAngle);
 
             player.Update(new GameTime(), Vector2.Zero);
-            Assert.Equal(MathHelper.Pi - MathHelper.PiOver4, player.angle2);
+            Assert.Equal(MathHelper.Pi - MathHelper.PiOver4, player.baseAngle);
         }
     }
 }
