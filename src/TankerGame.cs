@@ -45,7 +45,7 @@ namespace Tanker
         List<Vector2> edgeCPos;
 
         List<Enemy> enemies;
-        TimeSpan nmySpawnTime;
+        TimeSpan enemySpawnTime;
         TimeSpan prevSpawnTime;
 
         Random random;
@@ -94,7 +94,7 @@ namespace Tanker
             player = new Player();
             input = new Input();
             viewport = GraphicsDevice.Viewport;            
-            nmySpawnTime = TimeSpan.FromSeconds(2);
+            enemySpawnTime = TimeSpan.FromSeconds(2);
             projectiles = new List<Projectile>();
             enemyProjectiles = new List<Projectile>();
             tilePos = new List<Vector2>();
@@ -272,14 +272,14 @@ namespace Tanker
 
                 player.Update(gameTime, mPos);
                                 
-                if ((gameTime.TotalGameTime - nmySpawnTime) > prevSpawnTime)
+                if ((gameTime.TotalGameTime - enemySpawnTime) > prevSpawnTime)
                 {
                     prevSpawnTime = gameTime.TotalGameTime;
 
                     AddEnemy(Vector2.Zero, enemyTexture);
 
                     if (score > 500)
-                        nmySpawnTime = TimeSpan.FromSeconds(1);
+                        enemySpawnTime = TimeSpan.FromSeconds(1);
                 }
 
                 UpdateEnemies(player.pos);
