@@ -362,18 +362,18 @@ namespace Tanker
                 else
                     colorValue = Color.Red;
 
-                int randomXPos = random.Next(1, 400);
-                if (randomXPos <= 100)
+                int randomEdge = random.Next(1, 400);
+                if (randomEdge <= 100)
                 {
                     newEnemy = new CarEnemy(enemyTexture, new Vector2(random.Next(GraphicsDevice.Viewport.Width), 0), GraphicsDevice.Viewport, colorValue);
                     newEnemy.pos = Vector2.Transform(newEnemy.pos, transformMatrix);
                 }
-                else if (randomXPos <= 200)
+                else if (randomEdge <= 200)
                 {
                     newEnemy = new CarEnemy(enemyTexture, new Vector2(0, random.Next(GraphicsDevice.Viewport.Height)), GraphicsDevice.Viewport, colorValue);
                     newEnemy.pos = Vector2.Transform(newEnemy.pos, transformMatrix);
                 }
-                else if (randomXPos <= 300)
+                else if (randomEdge <= 300)
                 {
                     newEnemy = new CarEnemy(enemyTexture, new Vector2(random.Next(GraphicsDevice.Viewport.Width), GraphicsDevice.Viewport.Height), GraphicsDevice.Viewport, colorValue);
                     newEnemy.pos = Vector2.Transform(newEnemy.pos, transformMatrix);
