@@ -36,14 +36,12 @@ namespace Tanker
             {
                 speed = 8;
                 damage = 25;
-                type = 1;
             }
 
             if (type == 2)
             {
                 speed = 15;
                 damage = 5;
-                type = 2;
             }
 
             direction = destinationPos - pos;
